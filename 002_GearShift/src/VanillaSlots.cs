@@ -1,0 +1,81 @@
+/*
+ * Defines the six vanilla armor slots, registering each in a SlotRegistry with a display token and
+ * an order from 0 to 5, and maps item types to those slot ids. The Shoulder item type maps to the
+ * cape slot. SlotIdFor and FitsFor must list the same pairs, since SlotAdapter.Fits relies on one
+ * and SlotAdapter.FitsFor on the other.
+ */
+using System.Collections.Generic;
+using GearShift.Core;
+
+namespace GearShift
+{
+    internal static class VanillaSlots
+    {
+        public static void Register(SlotRegistry registry)
+        {
+            RegisterOne(registry, "vanilla.helmet", "$gearshift_slot_helmet", 0);
+            RegisterOne(registry, "vanilla.chest", "$gearshift_slot_chest", 1);
+            RegisterOne(registry, "vanilla.legs", "$gearshift_slot_legs", 2);
+            RegisterOne(registry, "vanilla.cape", "$gearshift_slot_cape", 3);
+            RegisterOne(registry, "vanilla.utility", "$gearshift_slot_utility", 4);
+            RegisterOne(registry, "vanilla.trinket", "$gearshift_slot_trinket", 5);
+        }
+
+        private static void RegisterOne(SlotRegistry registry, string id, string displayNameToken, int order)
+        {
+            SlotDescriptor descriptor = new SlotDescriptor(id, displayNameToken, order);
+            // A rejected slot is only logged, and the remaining slots are still registered.
+            RegistrationResult result = registry.Register(descriptor, true);
+            if (result != RegistrationResult.Registered)
+            {
+                Log.Error("Vanilla slot " + id + " rejected: " + result);
+            }
+        }
+
+        /// <summary>The vanilla slot id for an item type, or null for types that have none.</summary>
+        public static string SlotIdFor(ItemDrop.ItemData.ItemType type)
+        {
+            // Types outside the six armor slots, such as weapons, return null, so no vanilla slot
+            // fits them.
+            switch (type)
+            {
+                case ItemDrop.ItemData.ItemType.Helmet: return "vanilla.helmet";
+                case ItemDrop.ItemData.ItemType.Chest: return "vanilla.chest";
+                case ItemDrop.ItemData.ItemType.Legs: return "vanilla.legs";
+                case ItemDrop.ItemData.ItemType.Shoulder: return "vanilla.cape";
+                case ItemDrop.ItemData.ItemType.Utility: return "vanilla.utility";
+                case ItemDrop.ItemData.ItemType.Trinket: return "vanilla.trinket";
+                default: return null;
+            }
+        }
+
+        /// <summary>
+        /// Shared one-element arrays, returned through a read-only interface so callers don't
+        /// allocate. SlotAdapter.FitsFor copies one before adding API slots.
+        /// </summary>
+        private static readonly string[] Helmet = { "vanilla.helmet" };
+        private static readonly string[] Chest = { "vanilla.chest" };
+        private static readonly string[] Legs = { "vanilla.legs" };
+        private static readonly string[] Cape = { "vanilla.cape" };
+        private static readonly string[] Utility = { "vanilla.utility" };
+        private static readonly string[] Trinket = { "vanilla.trinket" };
+        /// <summary>
+        /// Returned for every type without a vanilla slot.
+        /// </summary>
+        private static readonly string[] None = new string[0];
+
+        public static IReadOnlyCollection<string> FitsFor(ItemDrop.ItemData.ItemType type)
+        {
+            switch (type)
+            {
+                case ItemDrop.ItemData.ItemType.Helmet: return Helmet;
+                case ItemDrop.ItemData.ItemType.Chest: return Chest;
+                case ItemDrop.ItemData.ItemType.Legs: return Legs;
+                case ItemDrop.ItemData.ItemType.Shoulder: return Cape;
+                case ItemDrop.ItemData.ItemType.Utility: return Utility;
+                case ItemDrop.ItemData.ItemType.Trinket: return Trinket;
+                default: return None;
+            }
+        }
+    }
+}
