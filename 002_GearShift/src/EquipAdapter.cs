@@ -98,7 +98,7 @@ namespace GearShift
             LoadoutSet target = store.Sets[index];
             string name = Notifier.DisplayName(target, index);
             InventorySnapshot snapshot = InventorySnapshot.Take(player);
-            // A null leaving set means the planner only puts pieces on and never plans Leaves.
+            // A null leaving set means the planner only puts pieces on and never plans Unequip.
             SwitchPlan plan = SwitchPlanner.Plan(target, LeavingSet(store, index), GearShiftRuntime.ActiveSlotIds, snapshot.Items);
             SwitchSummary summary = SwitchSummary.From(plan);
             LogDoesNotFit(plan);
@@ -114,7 +114,7 @@ namespace GearShift
                 Notifier.Show(Notifier.Localize("$gearshift_msg_already", name), MessageHud.MessageType.TopLeft);
                 return SwitchStartResult.AlreadyEquipped;
             }
-            if (plan.Kind != PlanKind.Doable || plan.Slowest == null)
+            if (plan.Kind != PlanKind.Switch || plan.Slowest == null)
             {
                 Notifier.Show(Notifier.Localize("$gearshift_msg_nothing", name), MessageHud.MessageType.TopLeft);
                 Notifier.ShowProblems(summary, null);
@@ -165,11 +165,11 @@ namespace GearShift
             // The action shows the slowest vanilla piece being put on or, failing that, the
             // slowest vanilla piece being taken off as an Unequip. When only non-vanilla slots
             // change, m_item stays null with type Equip.
-            ItemDrop.ItemData first = QueuedItem(plan, snapshot, SlotOutcome.Put);
+            ItemDrop.ItemData first = QueuedItem(plan, snapshot, SlotOutcome.Equip);
             Player.MinorActionData.ActionType type = Player.MinorActionData.ActionType.Equip;
             if (first == null)
             {
-                ItemDrop.ItemData off = QueuedItem(plan, snapshot, SlotOutcome.Leaves);
+                ItemDrop.ItemData off = QueuedItem(plan, snapshot, SlotOutcome.Unequip);
                 if (off != null)
                 {
                     first = off;
@@ -291,10 +291,10 @@ namespace GearShift
                 PlannedSlot planned = plan.Slots[i];
                 // Pieces already worn count as applied, so a set that was half on still counts as
                 // put on.
-                if (planned.Outcome == SlotOutcome.AlreadyEquipped) { appliedCount++; continue; }
-                if (planned.Outcome != SlotOutcome.Put) continue;
+                if (planned.Outcome == SlotOutcome.AlreadyWorn) { appliedCount++; continue; }
+                if (planned.Outcome != SlotOutcome.Equip) continue;
                 ItemDrop.ItemData item = planned.Item == null ? null : snapshot.Resolve(planned.Item.Handle);
-                // A Put that cannot be resolved or is refused by SlotAdapter.Equip is reported
+                // An Equip that cannot be resolved or is refused by SlotAdapter.Equip is reported
                 // through refused when the plan names a wanted item.
                 if (item != null && SlotAdapter.Equip(player, item, planned.SlotId))
                     appliedCount++;
@@ -303,7 +303,7 @@ namespace GearShift
             }
 
             // For example, if both pieces of a two-piece set were dropped during the action, both
-            // Puts fail, appliedCount stays 0, and the active index is left as it was.
+            // Equips fail, appliedCount stays 0, and the active index is left as it was.
             if (appliedCount == 0)
             {
                 // Success is counted pieces in the target state. The active set stays untouched;
@@ -319,7 +319,7 @@ namespace GearShift
             for (int i = 0; i < plan.Slots.Count; i++)
             {
                 PlannedSlot planned = plan.Slots[i];
-                if (planned.Outcome != SlotOutcome.Leaves) continue;
+                if (planned.Outcome != SlotOutcome.Unequip) continue;
                 ItemDrop.ItemData off = planned.Item == null ? null : snapshot.Resolve(planned.Item.Handle);
                 // Pieces already off, or missing from the live inventory, are skipped.
                 if (off == null || !off.m_equipped) continue;

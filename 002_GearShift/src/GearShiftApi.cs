@@ -1,7 +1,7 @@
 /*
  * Exposes slot registration, switch state and a switch-completed event to other mods. RegisterSlot
  * rejects a null slot or missing fields, then registers the descriptor with the registry. ApiSlots
- * stores the callbacks only after the registry answers Registered. EquipAdapter calls
+ * stores the callbacks only after the registry answers Accepted. EquipAdapter calls
  * RaiseSwitchCompleted at the end of a completed switch.
  */
 using System;
@@ -11,7 +11,7 @@ namespace GearShift
 {
     // API for registering extra slots and following set switches. Everything here runs on
     // the main thread and answers synchronously.
-    internal static class GearShiftApi
+    public static class GearShiftApi
     {
         // Version of this surface.
         public const int ApiVersion = 1;
@@ -41,9 +41,9 @@ namespace GearShift
             }
             RegistrationResult result = GearShiftRuntime.Registry.Register(
                 new SlotDescriptor(slot.Id, slot.DisplayNameToken, slot.Order), false);
-            // Any result other than Registered leaves ApiSlots unchanged, so a rejected id gets no
+            // Any result other than Accepted leaves ApiSlots unchanged, so a rejected id gets no
             // callbacks.
-            if (result != RegistrationResult.Registered)
+            if (result != RegistrationResult.Accepted)
             {
                 Log.Warning("API slot " + id + " rejected: " + result + ".");
                 return false;

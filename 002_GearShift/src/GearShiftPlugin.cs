@@ -24,7 +24,7 @@ namespace GearShift
         private void Awake()
         {
             Log.Init(Logger);
-            Log.Info($"GearShift 1.0.0 loaded (Valheim {global::Version.GetVersionString(false)}, Jotunn {BepInEx.Bootstrap.Chainloader.PluginInfos[Jotunn.Main.ModGuid].Metadata.Version})");
+            Log.Info($"GearShift 1.0.0 loaded (Valheim {(global::Version.GetVersionString(false))}, Jotunn {BepInEx.Bootstrap.Chainloader.PluginInfos[Jotunn.Main.ModGuid].Metadata.Version})");
 
             // Must run before the event hooks below, because GearShiftRuntime.Config throws until
             // Init has stored a config.

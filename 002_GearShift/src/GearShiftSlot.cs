@@ -10,7 +10,7 @@ namespace GearShift
     /// Plugin-side record pairing a core slot id with delegates to test, read and equip
     /// the item worn in that slot.
     /// </summary>
-    internal sealed class GearShiftSlot
+    public sealed class GearShiftSlot
     {
         public string Id = string.Empty;
         public string DisplayNameToken = string.Empty;

@@ -605,8 +605,8 @@ namespace GearShift
                     {
                         SlotOutcome prog = leavePlan.Slots[col].Outcome;
 
-                        equipping = i == pending && prog == SlotOutcome.TargetEquips
-                            || i == store.ActiveIndex && prog == SlotOutcome.LeavingStashes;
+                        equipping = i == pending && prog == SlotOutcome.Equip
+                            || i == store.ActiveIndex && prog == SlotOutcome.Unequip;
                     }
 
                     // Each ghost gets its column's forward plan from this row's own set, and the

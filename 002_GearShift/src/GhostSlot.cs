@@ -149,12 +149,12 @@ namespace GearShift
                     _element.m_icon.enabled = icon != null;
                     // Planned items that are equipped or already in place get full opacity. Any
                     // other outcome dims the icon to 60 percent alpha.
-                    var locked = planned.Outcome == SlotOutcome.OK || planned.Outcome == SlotOutcome.AlreadySlotted;
+                    var locked = planned.Outcome == SlotOutcome.AlreadyWorn || planned.Outcome == SlotOutcome.Equip;
                     _element.m_icon.color = new Color(1.0f, 1.0f, 1.0f, locked ? 1.0f : 0.6f);
                 }
                 if (_element.m_equiped != null)
                 {
-                    _element.m_equiped.enabled = planned.Outcome == SlotOutcome.OK;
+                    _element.m_equiped.enabled = planned.Outcome == SlotOutcome.AlreadyWorn;
                 }
                 if (_element.m_queued != null)
                 {
@@ -162,13 +162,13 @@ namespace GearShift
                 }
                 if (_element.m_dropFocus != null)
                 {
-                    // A Blocked item whose durability is used up counts as broken. It is left out
+                    // A Refused item whose durability is used up counts as broken. It is left out
                     // of the red frame because the blinking durability bar marks it instead.
-                    var broken = planned.Outcome == SlotOutcome.Blocked && data != null &&
+                    var broken = planned.Outcome == SlotOutcome.Refused && data != null &&
                                  data.m_shared.m_useDurability && data.m_durability <= 0.0f;
                     var missing = planned.Outcome == SlotOutcome.Missing ||
-                                  planned.Outcome == SlotOutcome.MissingHere ||
-                                  planned.Outcome == SlotOutcome.Blocked;
+                                  planned.Outcome == SlotOutcome.DoesNotFit ||
+                                  planned.Outcome == SlotOutcome.Refused;
                     _element.m_dropFocus.color = !broken && missing ? Color.red : Color.clear;
                 }
                 if (_element.m_quality != null)

@@ -46,14 +46,14 @@ namespace GearShift
             }
 
             string raw = null;
-            // raw stays null when the key is absent, and Read then reports Missing, which is
+            // raw stays null when the key is absent, and Read then reports Empty, which is
             // treated like Ok.
             player.m_customData.TryGetValue(Key, out raw);
             ReadResult result = SetSerializer.Read(raw);
 
             switch (result.Status)
             {
-                case ReadStatus.Missing:
+                case ReadStatus.Empty:
                 case ReadStatus.Ok:
                     Store = result.Store;
                     // Only a writable store is padded up to the configured set count. A
@@ -61,7 +61,7 @@ namespace GearShift
                     Store.EnsureCount(GearShiftRuntime.Config.SetCount.Value);
                     break;
 
-                case ReadStatus.NewerSchema:
+                case ReadStatus.Newer:
                     Store = result.Store;
                     Log.Warning("Character sets use schema version " + result.Version +
                         ", newer than this build supports (1). Sets are read-only for this character.");

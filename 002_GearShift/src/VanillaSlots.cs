@@ -26,7 +26,7 @@ namespace GearShift
             SlotDescriptor descriptor = new SlotDescriptor(id, displayNameToken, order);
             // A rejected slot is only logged, and the remaining slots are still registered.
             RegistrationResult result = registry.Register(descriptor, true);
-            if (result != RegistrationResult.Registered)
+            if (result != RegistrationResult.Accepted)
             {
                 Log.Error("Vanilla slot " + id + " rejected: " + result);
             }
