@@ -102,6 +102,8 @@ namespace GearShift
             Log.Info("Sets loaded: " + result.Status + ", " + Store.Sets.Count + " sets, active " +
                 (Store.ActiveIndex >= 0 ? (Store.ActiveIndex + 1).ToString(CultureInfo.InvariantCulture) : "none") +
                 (Store.IsReadOnly ? ", read-only" : string.Empty));
+            // A set skipped while cycling through the previous character's sets means nothing here.
+            InputController.ResetSkip();
             // The window rebuilds against the newly loaded sets.
             GearShiftWindow.MarkDirty();
         }

@@ -112,6 +112,8 @@ namespace BepInEx.Configuration
             _entries[path] = entry;
             return entry;
         }
+
+        public ICollection<ConfigEntryBase> Values => _entries.Values;
     }
 
     public abstract class ConfigEntryBase
@@ -122,15 +124,28 @@ namespace BepInEx.Configuration
         }
 
         public ConfigDescription Description { get; }
+        public abstract object DefaultValue { get; }
+        public abstract object BoxedValue { get; set; }
     }
 
     public sealed class ConfigEntry<T> : ConfigEntryBase
     {
         private T _value;
 
+        private readonly T _default;
+
         internal ConfigEntry(T defaultValue, ConfigDescription description) : base(description)
         {
+            _default = defaultValue;
             _value = Clamp(defaultValue);
+        }
+
+        public override object DefaultValue => _default;
+
+        public override object BoxedValue
+        {
+            get => Value;
+            set => Value = (T)value;
         }
 
         public event EventHandler SettingChanged;

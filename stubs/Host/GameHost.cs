@@ -147,7 +147,7 @@ namespace HostStubs
         private static void CreateInventoryGui()
         {
             GameObject root = Child(Gui, "Inventory_screen");
-            ((RectTransform)root.transform).anchorMax = Vector2.one;
+            Stretch(root);
             InventoryGui gui = root.AddComponent<InventoryGui>();
             GameObject player = Child(root, "Player");
             ((RectTransform)player.transform).sizeDelta = new Vector2(640f, 320f);
@@ -194,9 +194,7 @@ namespace HostStubs
             GameObject bar = Child(parent, name);
             ((RectTransform)bar.transform).sizeDelta = new Vector2(600f, 40f);
             GameObject keyboard = Child(bar, "Keyboard");
-            RectTransform rect = (RectTransform)keyboard.transform;
-            rect.anchorMin = Vector2.zero;
-            rect.anchorMax = Vector2.one;
+            Stretch(keyboard);
             GameObject combo = Child(keyboard, "Split");
             Label(combo, "Key", "Left Shift");
             Label(combo, "Key", "Mouse 1");
@@ -212,6 +210,15 @@ namespace HostStubs
             TextMeshProUGUI label = Child(parent, name).AddComponent<TextMeshProUGUI>();
             label.text = text;
             return label;
+        }
+
+        /// <summary>Spans the whole parent.</summary>
+        private static void Stretch(GameObject go)
+        {
+            RectTransform rect = (RectTransform)go.transform;
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+            rect.sizeDelta = Vector2.zero;
         }
 
         private static GameObject Child(GameObject parent, string name)

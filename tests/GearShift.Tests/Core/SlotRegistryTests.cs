@@ -1,6 +1,7 @@
 /*
  * Tests of the slot registry: sorted order, the reserved vanilla prefix, duplicates and the lock.
  */
+using System.Collections.Generic;
 using GearShift.Core;
 using Xunit;
 
@@ -9,14 +10,18 @@ namespace GearShift.Tests.Core {
         [Fact]
         public void VanillaComesFirstInCanonicalOrderThenByOrderAndRegistration() {
             var registry = new SlotRegistry();
+            var expected = new List<string> { VanillaSlotIds.Helmet, VanillaSlotIds.Chest };
             registry.Register(new SlotDescriptor("x.late", "t", 5));
-            registry.Register(new SlotDescriptor("x.b", "t", 1));
-            registry.Register(new SlotDescriptor(VanillaSlotIds.Chest, "t", 99), isVanilla: true);
-            registry.Register(new SlotDescriptor("x.a", "t", 1));
-            registry.Register(new SlotDescriptor(VanillaSlotIds.Helmet, "t", 99), isVanilla: true);
+            registry.Register(new SlotDescriptor(VanillaSlotIds.Chest, "t", -1), isVanilla: true);
+            // Enough equal orders that an unstable sort would shuffle them without the registration tiebreak.
+            for (int i = 20; i > 0; i--) {
+                registry.Register(new SlotDescriptor("x.s" + i, "t", 1));
+                expected.Add("x.s" + i);
+            }
+            registry.Register(new SlotDescriptor(VanillaSlotIds.Helmet, "t", 9), isVanilla: true);
+            expected.Add("x.late");
 
-            // x.b was registered before x.a with the same order, so it stays ahead of it.
-            Assert.Equal(new[] { VanillaSlotIds.Helmet, VanillaSlotIds.Chest, "x.b", "x.a", "x.late" }, registry.SlotIds);
+            Assert.Equal(expected, registry.SlotIds);
         }
 
         [Theory]
