@@ -15,12 +15,10 @@ namespace BepInEx
     {
         public BepInPlugin(string GUID, string Name, string Version)
         {
-            this.GUID = GUID;
             this.Name = Name;
             this.Version = new System.Version(Version);
         }
 
-        public string GUID { get; }
         public string Name { get; }
         public System.Version Version { get; }
     }
@@ -28,22 +26,16 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class BepInDependency : Attribute
     {
-        public enum DependencyFlags { HardDependency = 1, SoftDependency = 2 }
+        public enum DependencyFlags { HardDependency = 1 }
 
         public BepInDependency(string DependencyGUID, DependencyFlags Flags = DependencyFlags.HardDependency)
         {
-            this.DependencyGUID = DependencyGUID;
-            this.Flags = Flags;
         }
-
-        public string DependencyGUID { get; }
-        public DependencyFlags Flags { get; }
     }
 
     public class PluginInfo
     {
         public BepInPlugin Metadata { get; set; }
-        public BaseUnityPlugin Instance { get; set; }
     }
 
     /// <summary>The plug-in's logger and config exist before its Awake runs, as the loader makes them.</summary>
@@ -52,12 +44,10 @@ namespace BepInEx
         protected BaseUnityPlugin()
         {
             BepInPlugin meta = (BepInPlugin)Attribute.GetCustomAttribute(GetType(), typeof(BepInPlugin));
-            Info = new PluginInfo { Metadata = meta, Instance = this };
             Logger = new ManualLogSource(meta != null ? meta.Name : GetType().Name);
             Config = new ConfigFile();
         }
 
-        public PluginInfo Info { get; }
         protected ManualLogSource Logger { get; }
         public ConfigFile Config { get; }
     }
@@ -73,7 +63,7 @@ namespace BepInEx.Bootstrap
 
 namespace BepInEx.Logging
 {
-    public enum LogLevel { Error = 2, Warning = 4, Info = 16, Debug = 32 }
+    public enum LogLevel { Error = 2, Warning = 4, Info = 16 }
 
     /// <summary>Writes each line to standard output with its level.</summary>
     public class ManualLogSource
@@ -93,7 +83,6 @@ namespace BepInEx.Logging
         public void LogInfo(object data) => Log(LogLevel.Info, data);
         public void LogWarning(object data) => Log(LogLevel.Warning, data);
         public void LogError(object data) => Log(LogLevel.Error, data);
-        public void LogDebug(object data) => Log(LogLevel.Debug, data);
     }
 }
 
@@ -173,14 +162,10 @@ namespace BepInEx.Configuration
     {
         public ConfigDescription(string description, AcceptableValueBase acceptableValues = null, params object[] tags)
         {
-            Description = description;
             AcceptableValues = acceptableValues;
-            Tags = tags;
         }
 
-        public string Description { get; }
         public AcceptableValueBase AcceptableValues { get; }
-        public object[] Tags { get; }
     }
 
     public abstract class AcceptableValueBase

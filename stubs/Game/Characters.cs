@@ -26,7 +26,6 @@ public class HitData
 public class Character : MonoBehaviour
 {
     public Action<float, Character> m_onDamaged;
-    public float m_health = 100f;
 
     protected Vector3 m_moveDir = Vector3.zero;
     public bool m_dead;
@@ -44,7 +43,6 @@ public class Character : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void RPC_Damage(long sender, HitData hit)
     {
-        m_health -= hit.GetTotalDamage();
         m_onDamaged?.Invoke(hit.GetTotalDamage(), hit.GetAttacker());
     }
 
@@ -109,9 +107,6 @@ public class Player : Humanoid
         public float m_time;
         public float m_duration;
         public string m_animation = string.Empty;
-        public string m_doneAnimation = string.Empty;
-        public float m_staminaDrain;
-        public float m_eitrDrain;
         public EffectList m_startEffect;
     }
 

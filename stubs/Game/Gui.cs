@@ -22,7 +22,6 @@ public class InventoryGui : MonoBehaviour
 
     private ItemDrop.ItemData m_dragItem;
     private Inventory m_dragInventory;
-    private int m_dragAmount = 1;
     private GameObject m_dragGo;
 
     private void Awake()
@@ -59,7 +58,6 @@ public class InventoryGui : MonoBehaviour
         }
         m_dragItem = item;
         m_dragInventory = inventory;
-        m_dragAmount = amount;
         if (item != null) m_dragGo = new GameObject("DragItem", typeof(RectTransform));
     }
 }
@@ -86,7 +84,7 @@ public class InventoryElement : MonoBehaviour
 }
 
 /// <summary>Hands pointer presses on its object to the left and right handlers.</summary>
-public class UIInputHandler : MonoBehaviour, IPointerDownHandler
+public class UIInputHandler : MonoBehaviour
 {
     public Action<UIInputHandler> m_onLeftDown;
     public Action<UIInputHandler> m_onRightDown;

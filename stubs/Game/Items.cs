@@ -51,7 +51,6 @@ public class ItemDrop : MonoBehaviour
         public int m_quality = 1;
         public int m_variant;
         public long m_crafterID;
-        public string m_crafterName = string.Empty;
         public bool m_equipped;
         public Vector2i m_gridPos;
         public GameObject m_dropPrefab;
@@ -96,7 +95,6 @@ public class Inventory
     }
 
     public int GetWidth() => m_width;
-    public int GetHeight() => m_height;
     public List<ItemDrop.ItemData> GetAllItems() => m_inventory;
     public bool ContainsItem(ItemDrop.ItemData item) => m_inventory.Contains(item);
 

@@ -42,6 +42,7 @@ public class TextInput : MonoBehaviour
     private TextReceiver m_queuedSign;
 
     public string m_topic = string.Empty;
+    public string m_text = string.Empty;
     public int m_charLimit;
 
     private void Awake()
@@ -54,6 +55,8 @@ public class TextInput : MonoBehaviour
     public void RequestText(TextReceiver sign, string topic, int charLimit)
     {
         m_queuedSign = sign;
+        // The field opens holding the receiver's current text, as the game's input does.
+        m_text = sign.GetText();
         m_topic = Localization.instance != null ? Localization.instance.Localize(topic) : topic;
         m_charLimit = charLimit;
         s_visible = true;
@@ -77,16 +80,12 @@ public abstract class PopupBase
 
 public class YesNoPopup : PopupBase
 {
-    public readonly string m_header;
-    public readonly string m_text;
     private readonly PopupButtonCallback m_yes;
     private readonly PopupButtonCallback m_no;
 
     public YesNoPopup(string header, string text, PopupButtonCallback yesCallback, PopupButtonCallback noCallback,
         bool localizeText = true, bool localizeHeader = true)
     {
-        m_header = header;
-        m_text = text;
         m_yes = yesCallback;
         m_no = noCallback;
     }

@@ -21,29 +21,23 @@ namespace Jotunn.Extensions
 {
     public static class GameObjectExtensions
     {
-        public static bool IsActive(this GameObject go) => go != null && go.activeInHierarchy;
     }
 }
 
 namespace Jotunn.Utils
 {
-    public enum CompatibilityLevel { NotEnforced, VersionCheckOnly, EveryoneMustHaveMod }
+    public enum CompatibilityLevel { VersionCheckOnly = 1 }
 
-    public enum VersionStrictness { None, Major, Minor, Patch }
+    public enum VersionStrictness { Minor = 2 }
 
-    public enum AdminOnlyStrictness { IfOnServer, Always }
+    public enum AdminOnlyStrictness { Always = 1 }
 
     [System.AttributeUsage(System.AttributeTargets.Class)]
     public class NetworkCompatibilityAttribute : System.Attribute
     {
         public NetworkCompatibilityAttribute(CompatibilityLevel enforce, VersionStrictness strictness)
         {
-            EnforceModOnClients = enforce;
-            EnforceSameVersion = strictness;
         }
-
-        public CompatibilityLevel EnforceModOnClients { get; }
-        public VersionStrictness EnforceSameVersion { get; }
     }
 
     [System.AttributeUsage(System.AttributeTargets.Class)]
@@ -51,10 +45,7 @@ namespace Jotunn.Utils
     {
         public SynchronizationModeAttribute(AdminOnlyStrictness strictness)
         {
-            EnforceAdminOnly = strictness;
         }
-
-        public AdminOnlyStrictness EnforceAdminOnly { get; }
     }
 }
 

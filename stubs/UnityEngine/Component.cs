@@ -20,13 +20,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>(false);
-
-        public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
 
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>(false);
 
@@ -36,8 +30,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled { get; set; } = true;
-
-        public bool isActiveAndEnabled => enabled && gameObject != null && gameObject.activeInHierarchy;
     }
 
     /// <summary>Awake runs when added; HostLoop.RunFrame calls Update each frame.</summary>
@@ -53,8 +45,6 @@ namespace UnityEngine
         protected internal Transform()
         {
         }
-
-        public Vector3 localPosition { get; set; }
 
         public Vector3 localScale { get; set; } = Vector3.one;
 
@@ -97,8 +87,6 @@ namespace UnityEngine
             parentTransform.children.Remove(this);
             parentTransform.children.Add(this);
         }
-
-        public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
 
         /// <summary>Direct child by name, or a path of names separated by '/'; inactive children count.</summary>
         public Transform Find(string n)

@@ -16,19 +16,6 @@ namespace UnityEngine.EventSystems
         {
             if (current == null) current = this;
         }
-
-        /// <summary>Moves the selection, telling the old object's selectables they lost it and the new one's they got it.</summary>
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            GameObject previous = currentSelectedGameObject;
-            if (previous == selected) return;
-            currentSelectedGameObject = selected;
-            var data = new BaseEventData(this);
-            if (previous != null)
-                foreach (UI.Selectable s in previous.GetComponents<UI.Selectable>()) s.OnDeselect(data);
-            if (selected != null)
-                foreach (UI.Selectable s in selected.GetComponents<UI.Selectable>()) s.OnSelect(data);
-        }
     }
 
     public class BaseEventData
@@ -44,7 +31,6 @@ namespace UnityEngine.EventSystems
         {
             Left = 0,
             Right = 1,
-            Middle = 2,
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -52,34 +38,5 @@ namespace UnityEngine.EventSystems
         }
 
         public InputButton button { get; set; }
-    }
-
-    public interface IEventSystemHandler
-    {
-    }
-
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
-    }
-
-    public interface IPointerDownHandler : IEventSystemHandler
-    {
-        void OnPointerDown(PointerEventData eventData);
-    }
-
-    public interface IPointerUpHandler : IEventSystemHandler
-    {
-        void OnPointerUp(PointerEventData eventData);
-    }
-
-    public interface IPointerEnterHandler : IEventSystemHandler
-    {
-        void OnPointerEnter(PointerEventData eventData);
-    }
-
-    public interface IPointerExitHandler : IEventSystemHandler
-    {
-        void OnPointerExit(PointerEventData eventData);
     }
 }

@@ -6,17 +6,11 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public delegate void UnityAction<T0>(T0 arg0);
-
     public abstract class UnityEventBase
     {
         private List<Delegate> _listeners = new List<Delegate>();
 
         protected void Add(Delegate call) => _listeners.Add(call);
-
-        protected void Remove(Delegate call) => _listeners.RemoveAll(d => d.Equals(call));
-
-        public void RemoveAllListeners() => _listeners.Clear();
 
         /// <summary>The listeners as they are when the call starts, so changes made while invoking apply next time.</summary>
         protected Delegate[] Snapshot() => _listeners.ToArray();
@@ -34,23 +28,9 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) => Add(call);
 
-        public void RemoveListener(UnityAction call) => Remove(call);
-
         public void Invoke()
         {
             foreach (Delegate call in Snapshot()) ((UnityAction)call)();
-        }
-    }
-
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call) => Add(call);
-
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (Delegate call in Snapshot()) ((UnityAction<T0>)call)(arg0);
         }
     }
 }

@@ -9,10 +9,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeFlag = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, false)
         {
             Attach(new Transform());
@@ -27,12 +23,9 @@ namespace UnityEngine
         internal GameObject(string name, bool unused)
         {
             this.name = name;
-            HostLoop.Register(this);
         }
 
         public Transform transform { get; internal set; }
-
-        public GameObject gameObject => this;
 
         public bool activeSelf => activeFlag;
 
@@ -80,7 +73,6 @@ namespace UnityEngine
         {
             Transform old = transform;
             replacement.gameObject = this;
-            replacement.localPosition = old.localPosition;
             replacement.localScale = old.localScale;
             replacement.children = old.children;
             foreach (Transform child in replacement.children) child.parentTransform = replacement;
@@ -103,23 +95,6 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-                if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            var found = new List<T>();
-            foreach (Component c in components)
-                if (c is T match) found.Add(match);
-            return found.ToArray();
-        }
-
-        public Component[] GetComponents(Type type) => components.FindAll(type.IsInstanceOfType).ToArray();
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -127,8 +102,6 @@ namespace UnityEngine
             T[] all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default;
         }
-
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {

@@ -20,21 +20,15 @@ namespace UnityEngine
     /// </summary>
     public static class HostLoop
     {
-        private static readonly List<GameObject> Objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> Methods =
             new Dictionary<Type, Dictionary<string, MethodInfo>>();
-
-        /// <summary>Frames run since the last Reset.</summary>
-        public static int FrameCount { get; private set; }
 
         public static void RunFrame(float deltaTime)
         {
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             Time.unscaledTime += deltaTime;
-            FrameCount++;
-            Objects.RemoveAll(o => o.destroyed);
             Behaviours.RemoveAll(b => b.destroyed);
             foreach (MonoBehaviour b in Behaviours.ToArray())
             {
@@ -42,20 +36,6 @@ namespace UnityEngine
                 Call(b, "Update");
             }
         }
-
-        /// <summary>Destroys every live object and puts the clock back to zero.</summary>
-        public static void Reset()
-        {
-            foreach (GameObject go in Objects.ToArray())
-                if (!go.destroyed && go.transform.parent == null) Object.Destroy(go);
-            Objects.Clear();
-            Behaviours.Clear();
-            EventSystems.EventSystem.current = null;
-            Time.time = Time.unscaledTime = Time.deltaTime = 0f;
-            FrameCount = 0;
-        }
-
-        internal static void Register(GameObject go) => Objects.Add(go);
 
         internal static void Register(MonoBehaviour behaviour) => Behaviours.Add(behaviour);
 
@@ -91,10 +71,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => System.Console.WriteLine(message);
-
-        public static void LogWarning(object message) => System.Console.WriteLine("Warning: " + message);
-
         public static void LogError(object message) => System.Console.WriteLine("Error: " + message);
 
         public static void LogException(Exception exception) => System.Console.WriteLine("Exception: " + exception);

@@ -30,8 +30,6 @@ namespace UnityEngine
 
         internal virtual void SetName(string value) => _name = value;
 
-        public int GetInstanceID() => _id;
-
         /// <summary>True for a null reference and for an object that has been destroyed.</summary>
         internal static bool IsNull(Object obj) => ReferenceEquals(obj, null) || obj.destroyed;
 
@@ -43,8 +41,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object obj) => !IsNull(obj);
-
         public override bool Equals(object other)
         {
             if (other != null && !(other is Object)) return false;
@@ -55,33 +51,10 @@ namespace UnityEngine
 
         public override string ToString() => (IsNull(this) ? "null" : name) + " (" + GetType().FullName + ")";
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-        }
-
-        public static GameObject Instantiate(GameObject original) => Instantiate(original, null);
-
         public static GameObject Instantiate(GameObject original, Transform parent)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             return CloneTree(original, parent, out _);
-        }
-
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is GameObject go) return (T)(Object)CloneTree(go, parent, out _);
-            if (original is Component component)
-            {
-                CloneTree(component.gameObject, parent, out Dictionary<Object, Object> map);
-                return (T)map[component];
-            }
-            Object copy = (Object)((Object)original).MemberwiseClone();
-            copy.Renew();
-            copy._name = original.name + "(Clone)";
-            return (T)copy;
         }
 
         public static void Destroy(Object obj)
@@ -112,8 +85,6 @@ namespace UnityEngine
                 obj.destroyed = true;
             }
         }
-
-        public static void DestroyImmediate(Object obj) => Destroy(obj);
 
         private static void DestroyTree(GameObject go)
         {

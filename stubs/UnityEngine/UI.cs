@@ -9,8 +9,6 @@ namespace UnityEngine.UI
         public Color color { get; set; } = Color.white;
 
         public bool raycastTarget { get; set; } = true;
-
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -37,58 +35,27 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
-
-        public virtual void OnSelect(BaseEventData eventData)
-        {
-        }
-
-        public virtual void OnDeselect(BaseEventData eventData)
-        {
-        }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent
         {
         }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        /// <summary>A left click on an active, interactable button invokes onClick.</summary>
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left && isActiveAndEnabled && interactable)
-                onClick.Invoke();
-        }
     }
 
-    /// <summary>Focus follows ActivateInputField and DeactivateInputField, and is lost on deselection.</summary>
+    /// <summary>Nothing focuses a field here, so isFocused stays false.</summary>
     public class InputField : Selectable
     {
-        public string text { get; set; } = string.Empty;
-
         public bool isFocused { get; private set; }
-
-        /// <summary>Focuses the field and makes it the current event system's selection.</summary>
-        public void ActivateInputField()
-        {
-            isFocused = true;
-            if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
-        }
-
-        public void DeactivateInputField() => isFocused = false;
-
-        public override void OnDeselect(BaseEventData eventData) => DeactivateInputField();
     }
 
     public class LayoutElement : UIBehaviour
     {
         /// <summary>Negative means unset.</summary>
         public float preferredWidth { get; set; } = -1f;
-
-        public float preferredHeight { get; set; } = -1f;
     }
 
     public static class LayoutUtility
@@ -118,13 +85,11 @@ namespace UnityEngine.UI
     public enum HorizontalWrapMode
     {
         Wrap = 0,
-        Overflow = 1,
     }
 
     public enum VerticalWrapMode
     {
         Truncate = 0,
-        Overflow = 1,
     }
 }
 
@@ -133,13 +98,6 @@ namespace UnityEngine
     public enum TextAnchor
     {
         UpperLeft = 0,
-        UpperCenter = 1,
-        UpperRight = 2,
-        MiddleLeft = 3,
         MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8,
     }
 }
