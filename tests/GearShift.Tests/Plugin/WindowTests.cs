@@ -99,6 +99,20 @@ namespace GearShift.Tests.Plugin
         }
 
         [Fact]
+        public void TabOffsetSettingsMoveTheTabAtOnce()
+        {
+            Host.Spawn();
+            RectTransform tab = (RectTransform)Tab.transform;
+            Vector2 docked = tab.anchoredPosition;
+
+            Host.Config.InventoryButtonOffsetX.Value = 15f;
+            Host.Config.InventoryButtonOffsetY.Value = -40f;
+
+            Assert.Equal(docked + new Vector2(15f, -40f), tab.anchoredPosition);
+            Assert.Null(Tab.GetComponent<ButtonSfx>().m_selectSfxPrefab);
+        }
+
+        [Fact]
         public void TabTurnsBeigeOnceActiveSetIsNoLongerWorn()
         {
             Player player = Host.Spawn(Host.Sets(0, new[] { "vanilla.chest=ArmorBronzeChest" }));
