@@ -130,7 +130,8 @@ namespace HostStubs
             foreach (var armour in Armour)
             {
                 GameObject prefab = new GameObject(armour.Prefab);
-                ItemDrop.ItemData.SharedData shared = prefab.AddComponent<ItemDrop>().m_itemData.m_shared;
+                ItemDrop drop = prefab.AddComponent<ItemDrop>();
+                ItemDrop.ItemData.SharedData shared = drop.m_itemData.m_shared;
                 shared.m_name = "$" + armour.Token;
                 shared.m_itemType = armour.Type;
                 shared.m_icons = new[] { new Sprite { name = armour.Prefab + "_icon" }, new Sprite { name = armour.Prefab + "_icon_variant" } };
@@ -138,7 +139,7 @@ namespace HostStubs
                 shared.m_useDurability = true;
                 shared.m_maxDurability = 200f;
                 shared.m_equipDuration = armour.Duration;
-                prefab.GetComponent<ItemDrop>().m_itemData.m_dropPrefab = prefab;
+                drop.m_itemData.m_dropPrefab = prefab;
                 Localization.AddWord("English", armour.Token, armour.Name);
                 db.m_items.Add(prefab);
             }

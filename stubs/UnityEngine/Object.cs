@@ -54,7 +54,7 @@ namespace UnityEngine
         public static GameObject Instantiate(GameObject original, Transform parent)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            return CloneTree(original, parent, out _);
+            return CloneTree(original, parent);
         }
 
         public static void Destroy(Object obj)
@@ -104,9 +104,9 @@ namespace UnityEngine
             destroyed = false;
         }
 
-        private static GameObject CloneTree(GameObject original, Transform parent, out Dictionary<Object, Object> map)
+        private static GameObject CloneTree(GameObject original, Transform parent)
         {
-            map = new Dictionary<Object, Object>(ByReference.Instance);
+            var map = new Dictionary<Object, Object>(ByReference.Instance);
             GameObject clone = CopyObject(original, map);
             clone.name = original.name + "(Clone)";
             if (parent != null) clone.transform.SetParent(parent, false);

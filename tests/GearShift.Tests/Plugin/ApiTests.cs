@@ -5,10 +5,8 @@
  */
 using System;
 using System.IO;
-using System.Linq;
 using HostStubs;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace GearShift.Tests.Plugin
@@ -31,9 +29,8 @@ namespace GearShift.Tests.Plugin
             try
             {
                 GameHost.RunFrame(KeyCode.J);
-                Transform window = InventoryGui.instance.transform.Find("GearShiftWindow");
-                foreach (string label in new[] { "Set 1", "Copy equipped" })
-                    GameHost.Click(window.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == label).gameObject);
+                Host.ClickWindowButton("Set 1");
+                Host.ClickWindowButton("Copy equipped");
                 Assert.Equal("SwordBronze", Host.Store.Sets[0].Get(TestSlot.Id).PrefabName);
 
                 TestSlot.Worn = null;

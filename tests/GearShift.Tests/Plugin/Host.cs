@@ -9,6 +9,7 @@ using System.Linq;
 using GearShift.Core;
 using HostStubs;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace GearShift.Tests.Plugin
@@ -92,6 +93,15 @@ namespace GearShift.Tests.Plugin
             ItemDrop.ItemData item = Give(player, prefab);
             player.EquipItem(item);
             return item;
+        }
+
+        /// <summary>Clicks the shown set window's button with that label, then runs a frame.</summary>
+        public static void ClickWindowButton(string label)
+        {
+            Transform window = InventoryGui.instance.transform.Find("GearShiftWindow");
+            Button button = window.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == label);
+            GameHost.Click(button.gameObject);
+            GameHost.RunFrame();
         }
 
         /// <summary>Saved text for sets given as slot=prefab lists, the first one active.</summary>

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using HostStubs;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace GearShift.Tests.Plugin
@@ -48,14 +47,6 @@ namespace GearShift.Tests.Plugin
             Assert.Equal(new[] { "ArmorLeatherChest", "HelmetLeather" }, Worn(player));
         }
 
-        private static void ClickWindowButton(string label)
-        {
-            Transform window = InventoryGui.instance.transform.Find("GearShiftWindow");
-            Button button = window.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == label);
-            GameHost.Click(button.gameObject);
-            GameHost.RunFrame();
-        }
-
         [Fact]
         public void CycleKeyWearsNextSetThenWrapsPastASetWithNothingToEquip()
         {
@@ -93,8 +84,8 @@ namespace GearShift.Tests.Plugin
             Assert.Contains("ArmorLeatherLegs", Worn(player));
 
             Press(KeyCode.J);
-            ClickWindowButton("Set 2");
-            ClickWindowButton("Equip");
+            Host.ClickWindowButton("Set 2");
+            Host.ClickWindowButton("Equip");
             GameHost.RunFor(2f);
             Assert.Equal(1, Host.Store.ActiveIndex);
             Assert.Equal(new[] { "ArmorBronzeChest", "ArmorLeatherLegs", "HelmetBronze" }, Worn(player));
