@@ -17,6 +17,8 @@ namespace GearShift.Tests.Plugin
         [Fact]
         public void ARegisteredSlotIsCapturedAndEquippedThroughItsCallbacks()
         {
+            // Other mods reach the API from their own assemblies.
+            Assert.True(typeof(GearShiftApi).IsPublic && typeof(GearShiftSlot).IsPublic);
             Player player = Host.Spawn();
             ItemDrop.ItemData sword = Host.Give(player, "SwordBronze");
             Host.Wear(player, "HelmetLeather");
