@@ -1,24 +1,24 @@
 namespace GearShift.Core
 {
-    /// <summary>Result of a set-registration attempt.</summary>
+    /// <summary>Result of a slot-registration attempt.</summary>
     public enum RegistrationResult
     {
-        /// <summary>The set was admitted.</summary>
+        /// <summary>The slot was admitted.</summary>
         Accepted,
 
-        /// <summary>The set id or owner id is not a lowercase dotted identifier ("gearprofile.tanking").</summary>
+        /// <summary>The slot id is not a dotted identifier ("vanilla.helmet"), or a vanilla registration names no vanilla slot.</summary>
         InvalidId,
 
-        /// <summary>The set id uses the reserved "vanilla." prefix.</summary>
+        /// <summary>A slot that is not vanilla uses the reserved "vanilla." prefix.</summary>
         ReservedPrefix,
 
-        /// <summary>The set contains a slot reference that is not a lowercase dotted identifier.</summary>
+        /// <summary>The slot has no display-name token.</summary>
         InvalidToken,
 
-        /// <summary>A set with the same id from the same owner is already registered.</summary>
+        /// <summary>A slot with the same id is already registered.</summary>
         Duplicate,
 
-        /// <summary>The registry is locked; no new sets are admitted.</summary>
+        /// <summary>The registry is locked; no new slots are admitted.</summary>
         Locked,
     }
 

@@ -40,9 +40,9 @@ namespace GearShift.Core {
             // If the 20th char is a high surrogate, its low half would fall past the cut, so the
             // cut moves to 19 chars.
             if (char.IsHighSurrogate(trimmed[MaxLength - 1])) cut = MaxLength - 1;
-            // An empty char array makes TrimEnd remove whitespace, which a cut landing just after
-            // a space would otherwise leave at the end.
-            return trimmed.Substring(0, cut).TrimEnd(new char[0]);
+            // TrimEnd removes the whitespace that a cut landing just after a space would otherwise
+            // leave at the end.
+            return trimmed.Substring(0, cut).TrimEnd();
         }
     }
 }

@@ -40,7 +40,7 @@ namespace GearShift.Core {
             if (isVanilla && !IsVanillaSlotId(slot.Id)) return RegistrationResult.InvalidId;
             // Example: a non-vanilla registration of vanilla.head is refused with ReservedPrefix,
             // even if that ID is not in the canonical list.
-            if (!isVanilla && slot.Id.StartsWith("vanilla.", StringComparison.Ordinal)) return RegistrationResult.ReservedPrefix;
+            if (!isVanilla && slot.Id.StartsWith(VanillaSlotIds.ReservedPrefix, StringComparison.Ordinal)) return RegistrationResult.ReservedPrefix;
             if (string.IsNullOrEmpty(slot.DisplayNameToken)) return RegistrationResult.InvalidToken;
             // The duplicate check comes last, so a duplicate ID that also fails an earlier check
             // reports that earlier failure.
@@ -79,7 +79,7 @@ namespace GearShift.Core {
                 }
 
                 // Then extensions sorted by order then registration sequence.
-                List<SlotRegistry.SlotEntry> extensions = new List<SlotRegistry.SlotEntry>();
+                List<SlotEntry> extensions = new List<SlotEntry>();
                 for (int i = 0; i < _entries.Count; i++) {
                     if (!_entries[i].IsVanilla) extensions.Add(_entries[i]);
                 }

@@ -29,7 +29,7 @@ namespace GearShift.Core
 
         /// <summary>
         /// Plan switching to <paramref name="set"/>, optionally stepping off the
-        /// <paramref name="leaving"/> set (#37). A slot the new set leaves empty is left untouched,
+        /// <paramref name="leaving"/> set. A slot the new set leaves empty is left untouched,
         /// unless the leaving set wore an item there, which is then unequipped.
         /// </summary>
         public static SwitchPlan Plan(
@@ -59,7 +59,7 @@ namespace GearShift.Core
 
             // Already equipped takes priority over everything: claiming this copy keeps it from
             // being matched as Missing elsewhere and stops another inventory copy from being pulled
-            // into this slot. ALSO required: it is genuinely in THIS slot, not pass-through (#61).
+            // into this slot. It must also be worn in this very slot, not merely fit it.
             for (int i = 0; i < slotCount; i++)
             {
                 PlannedSlotData slot = slots[i];
@@ -84,7 +84,7 @@ namespace GearShift.Core
             }
 
             // Everything else is an equip or a miss. Usability is evaluated on the chosen
-            // candidate — never against the whole inventory (spec Section 5.4 step 3).
+            // candidate — never against the whole inventory.
             for (int i = 0; i < slotCount; i++)
             {
                 PlannedSlotData slot = slots[i];
@@ -115,7 +115,7 @@ namespace GearShift.Core
                 claimed.Add(candidate.Handle);
             }
 
-            // Empty vanilla slot (#37): when a neighbour set is being left, the item it wore in
+            // Empty vanilla slot: when a neighbour set is being left, the item it wore in
             // that slot is unequipped. Without a neighbour, empty slots stay untouched.
             if (leaving != null)
             {
@@ -148,7 +148,7 @@ namespace GearShift.Core
                 }
             }
 
-            // Kind resolution (spec Section 5.5): Switch > NothingToEquip > AlreadyEquipped > EmptySet.
+            // Kind resolution: Switch > NothingToEquip > AlreadyEquipped > EmptySet.
             bool anyEquip = false;
             bool anyUnequip = false;
             bool anyMissing = false;
@@ -202,7 +202,7 @@ namespace GearShift.Core
                 if (slot.Item == null) continue;
 
                 // Strictly longer than the best so far, so a tie keeps the FIRST touched slot
-                // in set iteration order and the pick is deterministic (spec Section 14).
+                // in set iteration order and the pick is deterministic.
                 if (slowest == null || slot.Item.EquipDuration > slowest.EquipDuration)
                 {
                     slowest = slot.Item;

@@ -9,7 +9,7 @@ namespace GearShift.Core
     using System.Collections.Generic;
 
     /// <summary>
-    /// Toast aggregates derived from a plan — spec Section 5.6. Only problems are collected here.
+    /// Toast aggregates derived from a plan. Only problems are collected here.
     /// </summary>
     public sealed class SwitchSummary
     {
@@ -45,7 +45,7 @@ namespace GearShift.Core
         /// <summary>Derive the aggregates from a plan.</summary>
         public static SwitchSummary From(SwitchPlan plan)
         {
-            if (plan == null) throw new System.ArgumentNullException(nameof(plan));
+            if (plan == null) throw new ArgumentNullException(nameof(plan));
 
             var missing = new List<ItemRef>();
             var broken = new List<ItemRef>();
