@@ -8,6 +8,7 @@
 using System;
 using System.Collections.Generic;
 using BepInEx.Configuration;
+using GearShift.Core;
 using UnityEngine;
 
 namespace GearShift
@@ -41,7 +42,7 @@ namespace GearShift
             if (config == null) throw new ArgumentNullException(nameof(config));
             // Range 2 to 5, default 3.
             SetCount = config.Bind("General", "SetCount", 3,
-                Synced("Number of loadout sets. Lowering it hides sets; it never deletes them.", new AcceptableValueRange<int>(2, 5)));
+                Synced("Number of loadout sets. Lowering it hides sets; it never deletes them.", new AcceptableValueRange<int>(2, SetStore.MaxSets)));
             // Range 0 to 5. At 0 a switch has zero duration, and EquipAdapter plays no start
             // effect below one second.
             SwitchDurationMultiplier = config.Bind("General", "SwitchDurationMultiplier", 1f,
@@ -65,9 +66,9 @@ namespace GearShift
                 new ConfigDescription("Switches to the next saved set."));
             WindowKey = config.Bind("Input", "WindowKey", KeyCode.J,
                 new ConfigDescription("Opens the GearShift window together with the inventory."));
-            var keys = new ConfigEntry<KeyCode>[5];
+            var keys = new ConfigEntry<KeyCode>[SetStore.MaxSets];
             // n runs 1 to 5 for the key names, and n - 1 is the array index.
-            for (int n = 1; n <= 5; n++)
+            for (int n = 1; n <= SetStore.MaxSets; n++)
                 keys[n - 1] = config.Bind("Input", "Set" + n + "Key", KeyCode.None,
                     new ConfigDescription("Switches straight to set " + n + ". Unbound by default."));
             SetKeys = keys;

@@ -104,14 +104,14 @@ namespace GearShift
             {
                 List<string> names = new List<string>(summary.Missing.Count);
                 for (int i = 0; i < summary.Missing.Count; i++) names.Add(ItemName(summary.Missing[i]));
-                Show(Localize("$gearshift_msg_missing", NameList.Format(names, 3)));
+                Show(Localize("$gearshift_msg_missing", NameList.Format(names, NameList.DefaultMax)));
             }
 
             if (summary.Broken.Count > 0)
             {
                 List<string> names = new List<string>(summary.Broken.Count);
                 for (int i = 0; i < summary.Broken.Count; i++) names.Add(ItemName(summary.Broken[i]));
-                Show(Localize("$gearshift_msg_broken", NameList.Format(names, 3)));
+                Show(Localize("$gearshift_msg_broken", NameList.Format(names, NameList.DefaultMax)));
             }
 
             int refusedCount = summary.Refused.Count + (extraRefused != null ? extraRefused.Count : 0);
@@ -123,7 +123,7 @@ namespace GearShift
                 {
                     for (int i = 0; i < extraRefused.Count; i++) names.Add(ItemName(extraRefused[i]));
                 }
-                Show(Localize("$gearshift_msg_refused", NameList.Format(names, 3)));
+                Show(Localize("$gearshift_msg_refused", NameList.Format(names, NameList.DefaultMax)));
             }
         }
     }

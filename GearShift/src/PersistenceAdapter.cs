@@ -64,7 +64,7 @@ namespace GearShift
                 case ReadStatus.Newer:
                     Store = result.Store;
                     Log.Warning("Character sets use schema version " + result.Version +
-                        ", newer than this build supports (1). Sets are read-only for this character.");
+                        ", newer than this build supports (" + SetSerializer.CurrentVersion + "). Sets are read-only for this character.");
                     break;
                 case ReadStatus.Corrupt:
                     // The first failure keeps the raw string. A later failure with a copy already

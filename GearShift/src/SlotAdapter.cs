@@ -17,7 +17,7 @@ namespace GearShift
         /// <summary>Vanilla slot ids share the "vanilla." prefix.</summary>
         public static bool IsVanilla(string slotId)
         {
-            return slotId.StartsWith("vanilla.", System.StringComparison.Ordinal);
+            return slotId.StartsWith(VanillaSlotIds.ReservedPrefix, System.StringComparison.Ordinal);
         }
 
         public static bool Fits(ItemDrop.ItemData item, string slotId)

@@ -13,12 +13,12 @@ namespace GearShift
     {
         public static void Register(SlotRegistry registry)
         {
-            RegisterOne(registry, "vanilla.helmet", "$gearshift_slot_helmet", 0);
-            RegisterOne(registry, "vanilla.chest", "$gearshift_slot_chest", 1);
-            RegisterOne(registry, "vanilla.legs", "$gearshift_slot_legs", 2);
-            RegisterOne(registry, "vanilla.cape", "$gearshift_slot_cape", 3);
-            RegisterOne(registry, "vanilla.utility", "$gearshift_slot_utility", 4);
-            RegisterOne(registry, "vanilla.trinket", "$gearshift_slot_trinket", 5);
+            RegisterOne(registry, VanillaSlotIds.Helmet, "$gearshift_slot_helmet", 0);
+            RegisterOne(registry, VanillaSlotIds.Chest, "$gearshift_slot_chest", 1);
+            RegisterOne(registry, VanillaSlotIds.Legs, "$gearshift_slot_legs", 2);
+            RegisterOne(registry, VanillaSlotIds.Cape, "$gearshift_slot_cape", 3);
+            RegisterOne(registry, VanillaSlotIds.Utility, "$gearshift_slot_utility", 4);
+            RegisterOne(registry, VanillaSlotIds.Trinket, "$gearshift_slot_trinket", 5);
         }
 
         private static void RegisterOne(SlotRegistry registry, string id, string displayNameToken, int order)
@@ -39,12 +39,12 @@ namespace GearShift
             // fits them.
             switch (type)
             {
-                case ItemDrop.ItemData.ItemType.Helmet: return "vanilla.helmet";
-                case ItemDrop.ItemData.ItemType.Chest: return "vanilla.chest";
-                case ItemDrop.ItemData.ItemType.Legs: return "vanilla.legs";
-                case ItemDrop.ItemData.ItemType.Shoulder: return "vanilla.cape";
-                case ItemDrop.ItemData.ItemType.Utility: return "vanilla.utility";
-                case ItemDrop.ItemData.ItemType.Trinket: return "vanilla.trinket";
+                case ItemDrop.ItemData.ItemType.Helmet: return VanillaSlotIds.Helmet;
+                case ItemDrop.ItemData.ItemType.Chest: return VanillaSlotIds.Chest;
+                case ItemDrop.ItemData.ItemType.Legs: return VanillaSlotIds.Legs;
+                case ItemDrop.ItemData.ItemType.Shoulder: return VanillaSlotIds.Cape;
+                case ItemDrop.ItemData.ItemType.Utility: return VanillaSlotIds.Utility;
+                case ItemDrop.ItemData.ItemType.Trinket: return VanillaSlotIds.Trinket;
                 default: return null;
             }
         }
@@ -53,12 +53,12 @@ namespace GearShift
         /// Shared one-element arrays, returned through a read-only interface so callers don't
         /// allocate. SlotAdapter.FitsFor copies one before adding API slots.
         /// </summary>
-        private static readonly string[] Helmet = { "vanilla.helmet" };
-        private static readonly string[] Chest = { "vanilla.chest" };
-        private static readonly string[] Legs = { "vanilla.legs" };
-        private static readonly string[] Cape = { "vanilla.cape" };
-        private static readonly string[] Utility = { "vanilla.utility" };
-        private static readonly string[] Trinket = { "vanilla.trinket" };
+        private static readonly string[] Helmet = { VanillaSlotIds.Helmet };
+        private static readonly string[] Chest = { VanillaSlotIds.Chest };
+        private static readonly string[] Legs = { VanillaSlotIds.Legs };
+        private static readonly string[] Cape = { VanillaSlotIds.Cape };
+        private static readonly string[] Utility = { VanillaSlotIds.Utility };
+        private static readonly string[] Trinket = { VanillaSlotIds.Trinket };
         /// <summary>
         /// Returned for every type without a vanilla slot.
         /// </summary>
