@@ -429,8 +429,8 @@ namespace GearShift
         /// <summary>
         /// Never cleared, so each slot and prefab pair warns once per process.
         /// </summary>
-        private static readonly System.Collections.Generic.HashSet<string> LoggedDoesNotFit =
-            new System.Collections.Generic.HashSet<string>(StringComparer.Ordinal);
+        private static readonly HashSet<string> LoggedDoesNotFit =
+            new HashSet<string>(StringComparer.Ordinal);
 
         private static void LogDoesNotFit(SwitchPlan plan)
         {

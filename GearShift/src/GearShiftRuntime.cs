@@ -2,6 +2,10 @@
  * Holds process-wide state shared by the plugin: the config supplied once at startup, the slot
  * registry, and, after locking, a frozen list of slot ids with their display-name tokens.
  */
+using System;
+using System.Collections.Generic;
+using GearShift.Core;
+
 namespace GearShift
 {
     internal static class GearShiftRuntime
@@ -10,20 +14,20 @@ namespace GearShift
 
         public static void Init(GearShiftConfig config)
         {
-            _config = config ?? throw new System.ArgumentNullException(nameof(config));
+            _config = config ?? throw new ArgumentNullException(nameof(config));
         }
 
         /// <summary>
         /// Throws instead of returning null, so any use before Init fails at once.
         /// </summary>
         public static GearShiftConfig Config =>
-            _config ?? throw new System.InvalidOperationException("GearShiftRuntime.Init has not run.");
+            _config ?? throw new InvalidOperationException("GearShiftRuntime.Init has not run.");
 
-        public static GearShift.Core.SlotRegistry Registry { get; } = new GearShift.Core.SlotRegistry();
-        private static System.Collections.Generic.IReadOnlyList<string> _activeSlotIds = System.Array.Empty<string>();
-        public static System.Collections.Generic.IReadOnlyList<string> ActiveSlotIds => _activeSlotIds;
-        private static readonly System.Collections.Generic.Dictionary<string, string> SlotTokens =
-            new System.Collections.Generic.Dictionary<string, string>(System.StringComparer.Ordinal);
+        public static SlotRegistry Registry { get; } = new SlotRegistry();
+        private static IReadOnlyList<string> _activeSlotIds = Array.Empty<string>();
+        public static IReadOnlyList<string> ActiveSlotIds => _activeSlotIds;
+        private static readonly Dictionary<string, string> SlotTokens =
+            new Dictionary<string, string>(StringComparer.Ordinal);
 
         /// <summary>
         /// Falls back to the id itself when the slot was absent at lock time or locking has not

@@ -2,9 +2,6 @@
  * Wraps a gear-set switch as a Player.MinorActionData, carrying the index of the target set and
  * the name to show for it.
  */
-using GearShift.Core;
-using UnityEngine;
-
 namespace GearShift
 {
     internal sealed class GearShiftSwitchAction : Player.MinorActionData

@@ -265,7 +265,7 @@ namespace GearShift
 
                 // The inventory closed this frame: keep the position and drop the request, so
                 // reopening the inventory alone leaves the window closed until toggled again.
-                if (_wasInventoryVisible && invOpen == false)
+                if (_wasInventoryVisible && !invOpen)
                 {
                     SavePosition();
                     _open = false;
@@ -336,7 +336,7 @@ namespace GearShift
                 }
 
                 // Runs every frame the window is shown, independent of the dirty flag.
-                if (shouldShow == true)
+                if (shouldShow)
                 {
                     foreach (GhostSlot slot in Slots)
                     {
@@ -593,7 +593,7 @@ namespace GearShift
                 ActiveLabels[i].SetActive(i == store.ActiveIndex);
 
                 // Forward plan for the row: what the switch button would prepare.
-                SwitchPlan restorePlan = SwitchPlanner.Plan(set, GearShiftRuntime.ActiveSlotIds, live);
+                SwitchPlan rowPlan = SwitchPlanner.Plan(set, GearShiftRuntime.ActiveSlotIds, live);
 
                 for (int col = 0; col < slots; col++)
                 {
@@ -603,15 +603,15 @@ namespace GearShift
                     // it, or in the active row when the leaving set stashes it.
                     if (leavePlan != null)
                     {
-                        SlotOutcome prog = leavePlan.Slots[col].Outcome;
+                        SlotOutcome pendingOutcome = leavePlan.Slots[col].Outcome;
 
-                        equipping = i == pending && prog == SlotOutcome.Equip
-                            || i == store.ActiveIndex && prog == SlotOutcome.Unequip;
+                        equipping = i == pending && pendingOutcome == SlotOutcome.Equip
+                            || i == store.ActiveIndex && pendingOutcome == SlotOutcome.Unequip;
                     }
 
                     // Each ghost gets its column's forward plan from this row's own set, and the
                     // live snapshot, which may be null.
-                    Slots[i * slots + col].Show(restorePlan.Slots[col], snapshot, equipping);
+                    Slots[i * slots + col].Show(rowPlan.Slots[col], snapshot, equipping);
                 }
             }
         }
@@ -1163,8 +1163,9 @@ namespace GearShift
             }
 
             // The receiver holds the store and index taken now, so changing the selection while
-            // typing does not change which set is renamed; input is limited to 20 characters.
-            input.RequestText(new RenameReceiver(store, _selected), "$gearshift_rename_topic", 20);
+            // typing does not change which set is renamed; input is limited to the longest name a
+            // set keeps.
+            input.RequestText(new RenameReceiver(store, _selected), "$gearshift_rename_topic", SetNameRules.MaxLength);
         }
 
         /// <summary>

@@ -176,8 +176,7 @@ namespace GearShift
                 return;
             }
 
-            Transform modeTransform = bar.transform.Find("Keyboard");
-            RectTransform mode = modeTransform as RectTransform;
+            RectTransform mode = bar.transform.Find("Keyboard") as RectTransform;
             if (mode == null)
             {
                 return;
